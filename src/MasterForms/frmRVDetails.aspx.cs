@@ -310,6 +310,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         else
         {
             ddlGrade.Enabled = false;
+            btnAddGrade.Enabled = false;
             ddlGrade.Items.Clear();
             ddlGrade.Items.Insert(0, "Select");
         }

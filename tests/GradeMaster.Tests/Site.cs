@@ -208,6 +208,11 @@ public class Browser
     public static string Link(string html, string id) =>
         WebUtility.HtmlDecode(Regex.Match(html, "id=\"[^\"]*" + id + "[^\"]*\" href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;").Groups[1].Value);
 
+    /// <summary>The texts of a row's cells.</summary>
+    public static List<string> Cells(string row) =>
+        Regex.Matches(row, "<td[^>]*>(.*?)</td>", RegexOptions.Singleline)
+            .Select(m => WebUtility.HtmlDecode(Regex.Replace(m.Groups[1].Value, "<[^>]*>", "")).Trim()).ToList();
+
     public static bool IsChecked(string html, string id) =>
         Regex.IsMatch(html, "<input[^>]*name=\"[^\"]*\\$" + id + "\"[^>]*checked=");
 
