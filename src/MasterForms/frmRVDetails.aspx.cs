@@ -1811,6 +1811,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 string strdtime = dtime.ToString("MM/dd/yy hh:mm");
                 clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.tastcategory), Newcategoryid, strouper, Convert.ToInt32(clsFunction.eActionComment.TestCategoryCreated), "Received");
                 BindTestCategory();
+                BindTestCategoryForNewGrade();
                 FillTestType();
                 ClearAllGrid();
                 pnlNewTestCategory.Style.Add("display", "none");
@@ -2059,8 +2060,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
             if (cbItem.Checked)
             {
-                intTestTypeId = Convert.ToInt32(gridGradeTesstType.DataKeys[item.RowIndex].Values[1].ToString());
-                intcatid = Convert.ToInt32(gridGradeTesstType.DataKeys[item.RowIndex].Values[0].ToString());
+                intTestTypeId = Convert.ToInt32(gridGradeTesstType.DataKeys[item.RowIndex].Values[0].ToString());
+                intcatid = Convert.ToInt32(gridGradeTesstType.DataKeys[item.RowIndex].Values[1].ToString());
                 if (Session["GradeTestType"] != null)
                 {
                     dttest = (DataTable)Session["GradeTestType"];
@@ -2207,6 +2208,10 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 gridSelectedTestTypes.DataSource = dttest;
                 gridSelectedTestTypes.DataBind();
                 upGradeInfo.Update();
+            }
+            else
+            {
+                gridSelectedTestTypes.Visible = false;
             }
         }
     }
