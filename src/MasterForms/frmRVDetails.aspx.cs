@@ -696,7 +696,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     /// </summary>
     private void fnInit()
     {
-        DataTable dt = new DataTable();
+        DataTable dt = new DataTable("Para");
         DataColumn myDataColumn;
         myDataColumn = new DataColumn();
         myDataColumn.ColumnName = "ParaID";
@@ -792,7 +792,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         int intGradeID = 0;
         
         intGradeID = getGradeID(testtypeid);
-        if (testtypeid != 0 && intGradeID!=0 && Convert.ToString(ViewState["SpecID"]) != "")
+        if (testtypeid != 0 && Convert.ToString(ViewState["SpecID"]) != "")
         {
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(9);
@@ -852,11 +852,13 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
         if (count != 0)
         {
+            dt = (DataTable)ViewState["CurrentTable"];
             DataRow dr = dt.NewRow();
             dt.Rows.InsertAt(dr, count + 1);
             gridPara.EditIndex = count + 1;
             gridPara.DataSource = dt;
             gridPara.DataBind();
+            ((LinkButton)gridPara.Rows[count + 1].Cells[5].Controls[0]).Text = "Insert";
         }
         else
         {
@@ -934,7 +936,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
             dspara = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbGradeMaster");
-            if (dspara.Tables[0].Rows.Count > 0)
+            if (dspara.Tables.Count > 0)
             {
                 this.ViewState["CurrentTable"] = dspara.Tables[0];
 

@@ -124,6 +124,14 @@ public class Browser
         Submit(fields);
     }
 
+    /// <summary>A click on the link with this text in this HTML (a grid's row).</summary>
+    public void Follow(string html, string text, Action<Dictionary<string, string>> edit = null)
+    {
+        var link = Regex.Match(html, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)\">" + text + "</a>");
+        Assert.True(link.Success, text + " is not a link in " + html);
+        PostBack(link.Groups[1].Value, edit, link.Groups[2].Value);
+    }
+
     /// <summary>A click on a submit button.</summary>
     public void Click(string button, Action<Dictionary<string, string>> edit = null)
     {
@@ -146,8 +154,8 @@ public class Browser
     private void Load(HttpResponseMessage response)
     {
         Html = response.Content.ReadAsStringAsync().Result;
-        Assert.True(response.IsSuccessStatusCode, Html);
-        Assert.DoesNotContain("Server Error", Html);
+        var text = Regex.Replace(Regex.Replace(Html, "<style.*?</style>|<[^>]*>", " ", RegexOptions.Singleline), "\\s+", " ");
+        Assert.True(response.IsSuccessStatusCode && !Html.Contains("Server Error"), text[..Math.Min(text.Length, 2000)]);
         Address = response.RequestMessage.RequestUri;
     }
 
