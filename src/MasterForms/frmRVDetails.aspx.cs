@@ -1470,6 +1470,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
 
         DataRow[] selectedRows = null;
+        if (Convert.ToString(this.ViewState["DeleteCatID"]) != "")
+            arrlst_DeleteCatID = (ArrayList)this.ViewState["DeleteCatID"];
         if (!chk.Checked && !arrlst_DeleteCatID.Contains(intTestTypeId))
         {
             arrlst_DeleteCatID.Add(intTestTypeId);
@@ -2270,7 +2272,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 }
                 else
                 {
-                    string msg = "Can't Delete Category Because It Is In Use";
+                    string msg = "Can\\'t Delete Category Because It Is In Use";
                     string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
                     ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagefdsghd", script, false);
                 }
@@ -2380,7 +2382,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             }
             if (booleditTesty != true)
             {
-                string msg = "Can't Delete TestType Because It Is In Use";
+                string msg = "Can\\'t Delete TestType Because It Is In Use";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
                 ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessage1234", script, false);
             }
@@ -2494,6 +2496,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         int intTestTypeId = 0;
         CheckBox chk = (CheckBox)sender;
         intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
+        if (Convert.ToString(this.ViewState["DeleteTestTypeID"]) != "")
+            arrlst_DeleteTestTypeID = (ArrayList)this.ViewState["DeleteTestTypeID"];
         if (!chk.Checked && !arrlst_DeleteTestTypeID.Contains(intTestTypeId))
         {
             arrlst_DeleteTestTypeID.Add(intTestTypeId);

@@ -225,7 +225,7 @@ public class Browser
         Regex.IsMatch(html, "<input[^>]*name=\"[^\"]*\\$" + id + "\"[^>]*checked=");
 
     public List<string> Alerts() =>
-        Regex.Matches(Html, "alert\\('([^']*)'\\)").Select(m => m.Groups[1].Value.Trim()).ToList();
+        Regex.Matches(Html, "alert\\('((?:[^'\\\\]|\\\\.)*)'\\)").Select(m => m.Groups[1].Value.Replace("\\'", "'").Trim()).ToList();
 
     public string Value(string id) => Attr(Element(id) ?? "", "value");
 
