@@ -47,6 +47,7 @@ public static class Site
 
     public static object Scalar(string sql, params (string, object)[] args)
     {
+        EnsureStarted();
         using var connection = new MySqlConnection(ConnectionString);
         connection.Open();
         using var command = new MySqlCommand(sql, connection);
