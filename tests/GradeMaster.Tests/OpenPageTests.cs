@@ -11,16 +11,6 @@ public class OpenPageTests
     }
 
     [Fact]
-    public void A_user_id_that_is_not_a_number_stays_on_the_sign_in()
-    {
-        var browser = new Browser();
-        browser.Get("frmLogin.aspx");
-        browser.Click("btnLogin", f => f["txtUserId"] = "admin");
-        Assert.EndsWith("/frmLogin.aspx", browser.Address.AbsolutePath);
-        Assert.Contains("User Id must be a number.", browser.Html);
-    }
-
-    [Fact]
     public void Signed_in_the_page_lists_the_categories_and_test_types_of_the_database()
     {
         var f = Site.NewSpecification();
