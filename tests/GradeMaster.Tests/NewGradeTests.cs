@@ -15,11 +15,11 @@ public class NewGradeTests
     {
         var f = Site.NewSpecification();
         var second = Site.Unique("Type");
-        Site.Id("INSERT INTO tbTestTypeMaster (TestCatID, TestTypeNm) VALUES (@c, @n); SELECT LAST_INSERT_ID()", ("@c", f.CategoryId), ("@n", second));
+        Site.NewTestType(f.CategoryId, second);
         var browser = Browser.SignedIn();
         Steps.ChooseSpecification(browser, f);
         Assert.Equal(f.Spec, browser.Value("txtlblSpecification"));
-        browser.PostBack(Browser.Link(browser.Row("gridGradeCategory", f.Category), "lnkGradeCategory"));
+        browser.Follow(browser.Row("gridGradeCategory", f.Category), f.Category);
         Assert.Equal(new[] { f.TestType, second }.Order(), browser.Rows("gridGradeTesstType").Select(r => Browser.Cells(r)[2]).Order());
         return (browser, f, second);
     }
@@ -98,7 +98,7 @@ public class NewGradeTests
         var f = Site.NewSpecification();
         Site.AddGrade(f);
         var browser = Steps.OpenGrade(f);
-        browser.PostBack(Browser.Link(browser.Row("grdCat", f.Category), "lnkTestCategory"));
+        browser.Follow(browser.Row("grdCat", f.Category), f.Category);
         Assert.Equal([f.TestType], browser.Rows("gridTesstType").Select(r => Browser.Cells(r).Last()));
         Assert.True(Browser.IsChecked(browser.Row("gridTesstType", f.TestType), "chksetdefault"));
         Assert.DoesNotContain("disabled", browser.Element("btnAddTestType"));
@@ -122,11 +122,11 @@ public class NewGradeTests
         var f = Site.NewSpecification();
         Site.AddGrade(f);
         var browser = Browser.SignedIn();
-        browser.PostBack(Browser.Link(browser.Row("grdCat", f.Category), "lnkTestCategory"));
+        browser.Follow(browser.Row("grdCat", f.Category), f.Category);
         Assert.Contains("Please Select Specification and Grade", browser.Alerts());
 
         browser = Steps.OpenGrade(f);
-        browser.PostBack(Browser.Link(browser.Row("grdCat", f.Category), "lnkTestCategory"),
+        browser.Follow(browser.Row("grdCat", f.Category), f.Category,
             form => form.Remove(Browser.Name(browser.Row("grdCat", f.Category), "chkdefault")));
         Assert.Contains("Please Select Checkbox", browser.Alerts());
     }

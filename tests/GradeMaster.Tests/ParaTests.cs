@@ -10,7 +10,7 @@ public class ParaTests
         Site.Scalar("INSERT INTO tbElementDetails (ParaID, GradeID, MinValue, `MaxValue`, SetDefault) VALUES (@p, @g, 10, 20, 1)",
             ("@p", f.ParaIds[0]), ("@g", gradeId));
         var browser = Steps.OpenGrade(f);
-        browser.PostBack(Browser.Link(browser.Row("gridTesstType", f.TestType), "lbltestType"));
+        browser.Follow(browser.Row("gridTesstType", f.TestType), f.TestType);
         return (browser, f, gradeId);
     }
 
@@ -57,7 +57,7 @@ public class ParaTests
         var other = Site.NewSpecification(("Q1", 1), ("Q2", 2));
         Site.AddGrade(f);
         var browser = Steps.OpenGrade(f);
-        browser.PostBack(Browser.Link(browser.Row("gridTesstType", other.TestType), "lbltestType"));
+        browser.Follow(browser.Row("gridTesstType", other.TestType), other.TestType);
         Assert.Equal(["No Para"], Paras(browser, "gridPara"));
         Add(browser, "Q2");
         var gradeId = Site.Id("SELECT GradeID FROM tbGradeMaster WHERE SpecID = @s AND GradeCode = @g AND TestTypeID = @t",
@@ -127,7 +127,7 @@ public class ParaTests
         Assert.Equal(3, browser.Rows("gridPara").Count);
         Assert.Contains(">Insert<", browser.Rows("gridPara")[2]);
 
-        browser.PostBack(Browser.Link(browser.Row("gridTesstType", "Tensile"), "lbltestType"));
+        browser.Follow(browser.Row("gridTesstType", "Tensile"), "Tensile");
         Assert.Equal(["No Para"], Paras(browser, "gridPara"));
         browser.Click("BtnAdd");
         Assert.Contains(">Insert<", browser.Row("gridPara", "No Para"));

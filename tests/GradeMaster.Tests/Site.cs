@@ -67,21 +67,27 @@ public static class Site
         var f = new Fixture { Spec = Unique("Spec"), Category = Unique("Cat"), TestType = Unique("Type") };
         f.SpecId = Id("INSERT INTO tbSpecification (SpecNm) VALUES (@n); SELECT LAST_INSERT_ID()", ("@n", f.Spec));
         f.CategoryId = Id("INSERT INTO tbTestCategory (TestCatNm) VALUES (@n); SELECT LAST_INSERT_ID()", ("@n", f.Category));
-        f.TestTypeId = Id("INSERT INTO tbTestTypeMaster (TestCatID, TestTypeNm) VALUES (@c, @n); SELECT LAST_INSERT_ID()",
-            ("@c", f.CategoryId), ("@n", f.TestType));
+        f.TestTypeId = NewTestType(f.CategoryId, f.TestType);
         foreach (var (name, dataType) in paras)
             f.ParaIds.Add(Id("INSERT INTO tbParaMaster (TestTypeID, ParaNm, ParaDataType) VALUES (@t, @n, @d); SELECT LAST_INSERT_ID()",
                 ("@t", f.TestTypeId), ("@n", name), ("@d", dataType)));
         return f;
     }
 
+    public static int NewTestType(int categoryId, string name) =>
+        Id("INSERT INTO tbTestTypeMaster (TestCatID, TestTypeNm) VALUES (@c, @n); SELECT LAST_INSERT_ID()", ("@c", categoryId), ("@n", name));
+
     /// <summary>Puts the fixture's test type into a new grade of its specification, as stored rows.</summary>
     public static int AddGrade(Fixture f, string description = "")
     {
         f.Grade = "G" + Guid.NewGuid().ToString("N")[..6];
-        return Id("INSERT INTO tbGradeMaster (SpecID, TestTypeID, GradeCode, GradeDescription) VALUES (@s, @t, @g, @d); SELECT LAST_INSERT_ID()",
-            ("@s", f.SpecId), ("@t", f.TestTypeId), ("@g", f.Grade), ("@d", description));
+        return AddToGrade(f, f.TestTypeId, description);
     }
+
+    /// <summary>A stored row of the fixture's grade for this test type.</summary>
+    public static int AddToGrade(Fixture f, int testTypeId, string description = "") =>
+        Id("INSERT INTO tbGradeMaster (SpecID, TestTypeID, GradeCode, GradeDescription) VALUES (@s, @t, @g, @d); SELECT LAST_INSERT_ID()",
+            ("@s", f.SpecId), ("@t", testTypeId), ("@g", f.Grade), ("@d", description));
 }
 
 public class Fixture
@@ -128,7 +134,7 @@ public class Browser
     /// <summary>A click on the link with this text in this HTML (a grid's row).</summary>
     public void Follow(string html, string text, Action<Dictionary<string, string>> edit = null)
     {
-        var link = Regex.Match(html, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)\">" + text + "</a>");
+        var link = Regex.Match(html, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)\">" + Regex.Escape(text) + "</a>");
         Assert.True(link.Success, text + " is not a link in " + html);
         PostBack(link.Groups[1].Value, edit, link.Groups[2].Value);
     }
@@ -212,10 +218,6 @@ public class Browser
     /// <summary>The name of the field in this HTML whose name ends with $id.</summary>
     public static string Name(string html, string id) =>
         WebUtility.HtmlDecode(Regex.Match(html, "name=\"([^\"]*\\$" + id + ")\"").Groups[1].Value);
-
-    /// <summary>The postback target of the link in this HTML whose id ends with id.</summary>
-    public static string Link(string html, string id) =>
-        WebUtility.HtmlDecode(Regex.Match(html, "id=\"[^\"]*" + id + "[^\"]*\" href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;").Groups[1].Value);
 
     /// <summary>The texts of a row's cells.</summary>
     public static List<string> Cells(string row) =>

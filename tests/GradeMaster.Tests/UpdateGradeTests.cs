@@ -2,14 +2,7 @@ namespace GradeMaster.Tests;
 
 public class UpdateGradeTests
 {
-    private static int NewTestType(int categoryId) =>
-        Site.Id("INSERT INTO tbTestTypeMaster (TestCatID, TestTypeNm) VALUES (@c, @n); SELECT LAST_INSERT_ID()", ("@c", categoryId), ("@n", Site.Unique("Type")));
-
     private static string Name(int testTypeId) => (string)Site.Scalar("SELECT TestTypeNm FROM tbTestTypeMaster WHERE TestTypeID = @t", ("@t", testTypeId));
-
-    private static int AddToGrade(Fixture f, int testTypeId, string description = "") =>
-        Site.Id("INSERT INTO tbGradeMaster (SpecID, TestTypeID, GradeCode, GradeDescription) VALUES (@s, @t, @g, @d); SELECT LAST_INSERT_ID()",
-            ("@s", f.SpecId), ("@t", testTypeId), ("@g", f.Grade), ("@d", description));
 
     private static void GivePara(int gradeId) =>
         Site.Scalar("INSERT INTO tbElementDetails (ParaID, GradeID) VALUES (1, @g)", ("@g", gradeId));
@@ -27,11 +20,11 @@ public class UpdateGradeTests
     public void Update_saves_the_checked_test_types_and_the_description()
     {
         var f = Site.NewSpecification();
-        int b = NewTestType(f.CategoryId), e = NewTestType(f.CategoryId);
+        int b = Site.NewTestType(f.CategoryId, Site.Unique("Type")), e = Site.NewTestType(f.CategoryId, Site.Unique("Type"));
         var other = Site.NewSpecification();
         Site.AddGrade(f, "Old");
-        AddToGrade(f, b, "Old");
-        AddToGrade(f, other.TestTypeId, "Old");
+        Site.AddToGrade(f, b, "Old");
+        Site.AddToGrade(f, other.TestTypeId, "Old");
         var browser = Steps.OpenGrade(f);
         Assert.Equal(3, Listed(browser).Count);
 
@@ -55,7 +48,7 @@ public class UpdateGradeTests
         var f = Site.NewSpecification();
         var other = Site.NewSpecification();
         Site.AddGrade(f);
-        GivePara(AddToGrade(f, other.TestTypeId));
+        GivePara(Site.AddToGrade(f, other.TestTypeId));
         var browser = Steps.OpenGrade(f);
         Check(browser, "grdCat", other.Category, "chkdefault", false);
         browser.Click("btnUpdateGradeCat");
