@@ -260,7 +260,9 @@
 <asp:Panel ID="pnlNewTestType" runat="server" CssClass="popup" ClientIDMode="Static" style="display: none">
     <h3>New Test Type</h3>
     <asp:Label ID="lblcTestCategory" runat="server" Text="Test Category" />
-    <asp:TextBox ID="txtlbltestcat" runat="server" ReadOnly="true" /><br />
+    <asp:UpdatePanel ID="upNewTestTypeCategory" runat="server" UpdateMode="Always" RenderMode="Inline">
+        <ContentTemplate><asp:TextBox ID="txtlbltestcat" runat="server" ReadOnly="true" /></ContentTemplate>
+    </asp:UpdatePanel><br />
     Test Type <asp:TextBox ID="txtTestType" runat="server" /><br />
     Description <asp:TextBox ID="txtDescription" runat="server" Width="300px" /><br />
     Observation

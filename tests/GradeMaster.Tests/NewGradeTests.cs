@@ -98,7 +98,7 @@ public class NewGradeTests
         var f = Site.NewSpecification();
         Site.AddGrade(f);
         var browser = Steps.OpenGrade(f);
-        browser.Follow(browser.Row("grdCat", f.Category), f.Category);
+        browser.Follow(browser.Row("grdCat", f.Category), f.Category, panel: "upGradeMaster");
         Assert.Equal([f.TestType], browser.Rows("gridTesstType").Select(r => Browser.Cells(r).Last()));
         Assert.True(Browser.IsChecked(browser.Row("gridTesstType", f.TestType), "chksetdefault"));
         Assert.DoesNotContain("disabled", browser.Element("btnAddTestType"));

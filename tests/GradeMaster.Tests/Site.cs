@@ -121,22 +121,28 @@ public class Browser
 
     public void Get(string path) => Load(http.GetAsync(path).Result);
 
-    /// <summary>A postback as __doPostBack(target, argument) makes it; edit changes the form's fields first.</summary>
-    public void PostBack(string target, Action<Dictionary<string, string>> edit = null, string argument = "")
+    /// <summary>A postback as __doPostBack(target, argument) makes it; edit changes the form's fields first.
+    /// With a panel, the partial postback that the ScriptManager makes from that UpdatePanel: only the answer's panels are redrawn.</summary>
+    public void PostBack(string target, Action<Dictionary<string, string>> edit = null, string argument = "", string panel = null)
     {
         var fields = Fields();
         fields["__EVENTTARGET"] = target;
         fields["__EVENTARGUMENT"] = argument;
+        if (panel != null)
+        {
+            fields["ScriptManager1"] = panel + "|" + target;
+            fields["__ASYNCPOST"] = "true";
+        }
         edit?.Invoke(fields);
-        Submit(fields);
+        Submit(fields, panel != null);
     }
 
     /// <summary>A click on the link with this text in this HTML (a grid's row).</summary>
-    public void Follow(string html, string text, Action<Dictionary<string, string>> edit = null)
+    public void Follow(string html, string text, Action<Dictionary<string, string>> edit = null, string panel = null)
     {
         var link = Regex.Match(html, "href=\"javascript:__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)\">" + Regex.Escape(text) + "</a>");
         Assert.True(link.Success, text + " is not a link in " + html);
-        PostBack(link.Groups[1].Value, edit, link.Groups[2].Value);
+        PostBack(link.Groups[1].Value, edit, link.Groups[2].Value, panel);
     }
 
     /// <summary>A click on a submit button.</summary>
@@ -152,10 +158,47 @@ public class Browser
     public void Check(string name, bool on = true) =>
         PostBack(name, f => { if (on) f[name] = "on"; else f.Remove(name); });
 
-    private void Submit(Dictionary<string, string> fields)
+    private void Submit(Dictionary<string, string> fields, bool partial = false)
     {
         var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>").Value, "action"));
-        Load(http.PostAsync(new Uri(Address, action), new FormUrlEncodedContent(fields)).Result);
+        var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Address, action)) { Content = new FormUrlEncodedContent(fields) };
+        if (!partial)
+        {
+            Load(http.SendAsync(request).Result);
+            return;
+        }
+        request.Headers.Add("X-MicrosoftAjax", "Delta=true");
+        var response = http.SendAsync(request).Result;
+        var delta = response.Content.ReadAsStringAsync().Result;
+        Assert.True(response.IsSuccessStatusCode && !delta.Contains("|error|"), delta);
+        // The answer is a list of length|type|id|content| entries.
+        for (var at = 0; at < delta.Length;)
+        {
+            var bars = new int[3];
+            for (int i = 0, from = at; i < 3; from = bars[i++] + 1)
+                bars[i] = delta.IndexOf('|', from);
+            var (type, id) = (delta[(bars[0] + 1)..bars[1]], delta[(bars[1] + 1)..bars[2]]);
+            var content = delta.Substring(bars[2] + 1, int.Parse(delta[at..bars[0]]));
+            at = bars[2] + content.Length + 2;
+            if (type == "updatePanel")
+                Redraw(id, content);
+            else if (type == "hiddenField")
+                Html = Regex.Replace(Html, "(<input[^>]*id=\"" + id + "\"[^>]*value=\")[^\"]*", m => m.Groups[1].Value + WebUtility.HtmlEncode(content));
+        }
+    }
+
+    /// <summary>Puts new content into the element with this id, as the ScriptManager redraws an UpdatePanel.</summary>
+    private void Redraw(string id, string content)
+    {
+        var open = Html.LastIndexOf('<', Html.IndexOf("id=\"" + id + "\""));
+        var tag = Regex.Match(Html[open..], "^<(\\w+)").Groups[1].Value;
+        int from = Html.IndexOf('>', open) + 1, depth = 0;
+        foreach (Match m in Regex.Matches(Html[from..], "<(/?)" + tag + "\\b"))
+            if ((depth += m.Groups[1].Value == "" ? 1 : -1) < 0)
+            {
+                Html = Html[..from] + content + Html[(from + m.Index)..];
+                return;
+            }
     }
 
     private void Load(HttpResponseMessage response)
