@@ -852,7 +852,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
         if (count != 0)
         {
-            dt = (DataTable)ViewState["CurrentTable"];
+            dt = ((DataTable)ViewState["CurrentTable"]).Copy();
             DataRow dr = dt.NewRow();
             dt.Rows.InsertAt(dr, count + 1);
             gridPara.EditIndex = count + 1;

@@ -126,6 +126,8 @@ public class ParaTests
         browser.Click("BtnAdd");
         Assert.Equal(3, browser.Rows("gridPara").Count);
         Assert.Contains(">Insert<", browser.Rows("gridPara")[2]);
+        browser.Follow(browser.Rows("gridPara")[2], "Cancel");
+        Assert.Equal(["P1", "P2"], Paras(browser, "gridPara"));
 
         browser.Follow(browser.Row("gridTesstType", "Tensile"), "Tensile");
         Assert.Equal(["No Para"], Paras(browser, "gridPara"));
