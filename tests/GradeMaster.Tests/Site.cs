@@ -162,28 +162,29 @@ public class Browser
     {
         var action = WebUtility.HtmlDecode(Attr(Regex.Match(Html, "<form[^>]*>").Value, "action"));
         var request = new HttpRequestMessage(HttpMethod.Post, new Uri(Address, action)) { Content = new FormUrlEncodedContent(fields) };
-        if (!partial)
-        {
-            Load(http.SendAsync(request).Result);
-            return;
-        }
-        request.Headers.Add("X-MicrosoftAjax", "Delta=true");
+        if (partial)
+            request.Headers.Add("X-MicrosoftAjax", "Delta=true");
         var response = http.SendAsync(request).Result;
+        if (partial)
+            LoadDelta(response);
+        else
+            Load(response);
+    }
+
+    /// <summary>A partial postback's answer, a list of length|type|id|content| entries: redraws its UpdatePanels and sets its hidden fields.</summary>
+    private void LoadDelta(HttpResponseMessage response)
+    {
         var delta = response.Content.ReadAsStringAsync().Result;
         Assert.True(response.IsSuccessStatusCode && !delta.Contains("|error|"), delta);
-        // The answer is a list of length|type|id|content| entries.
         for (var at = 0; at < delta.Length;)
         {
-            var bars = new int[3];
-            for (int i = 0, from = at; i < 3; from = bars[i++] + 1)
-                bars[i] = delta.IndexOf('|', from);
-            var (type, id) = (delta[(bars[0] + 1)..bars[1]], delta[(bars[1] + 1)..bars[2]]);
-            var content = delta.Substring(bars[2] + 1, int.Parse(delta[at..bars[0]]));
-            at = bars[2] + content.Length + 2;
-            if (type == "updatePanel")
-                Redraw(id, content);
-            else if (type == "hiddenField")
-                Html = Regex.Replace(Html, "(<input[^>]*id=\"" + id + "\"[^>]*value=\")[^\"]*", m => m.Groups[1].Value + WebUtility.HtmlEncode(content));
+            var entry = delta[at..].Split('|', 4);
+            var content = entry[3][..int.Parse(entry[0])];
+            at += entry[0].Length + entry[1].Length + entry[2].Length + content.Length + 4;
+            if (entry[1] == "updatePanel")
+                Redraw(entry[2], content);
+            else if (entry[1] == "hiddenField")
+                Html = Regex.Replace(Html, "(<input[^>]*id=\"" + entry[2] + "\"[^>]*value=\")[^\"]*", m => m.Groups[1].Value + WebUtility.HtmlEncode(content));
         }
     }
 
