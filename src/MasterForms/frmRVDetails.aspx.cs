@@ -221,7 +221,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            string script = "<script language=\"javascript\">" + "alert('" + HttpUtility.JavaScriptStringEncode("Test Types Could Not Be Loaded: " + ex.Message) + "'); </script>";
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "LoadError", script, false);
         }
         finally
         {
@@ -659,6 +660,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             }
 
         }
+        dbobj.dbManager.Close();
     }
 
 
@@ -884,7 +886,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         string msg = "";
         string script = "";
-        gridPara.Rows[e.RowIndex].Cells[6].Attributes.Add("onclick", "javascript:return confirm('Are you sure about deleting Para );");
         int intParaID = 0;
         int intGradeID = 0;
         int intTestTypeID = 0;
@@ -893,7 +894,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         intTestTypeID = Convert.ToInt32(gridPara.DataKeys[e.RowIndex].Values[1].ToString());
 
         intGradeID = getGradeID(intTestTypeID);
-        if (intParaID != 0 && intParaID != 0)
+        if (intParaID != 0 && intGradeID != 0)
         {
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(9);
@@ -1158,6 +1159,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         {
             LinkButton lnkedit = (LinkButton)e.Row.Cells[5].Controls[0];
             HiddenField paratype = (HiddenField)e.Row.Cells[7].Controls[1];
+            e.Row.Cells[6].Attributes.Add("onclick", "javascript:return confirm('Are you sure about deleting Para?');");
 
             TextBox txt = (TextBox)e.Row.Cells[2].Controls[1];
             TextBox txt1 = (TextBox)e.Row.Cells[3].Controls[1];
@@ -1218,7 +1220,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
                                     clsFunction clsfunc = new clsFunction();
                                     DateTime dtime = DateTime.Now;
-                                    string strdtime = dtime.ToString("MM/dd/yy hh:mm");
+                                    string strdtime = dtime.ToString("MM/dd/yy HH:mm");
                                     clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, stroperation, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
                                     pnlNewGrade.Style.Add("display", "none");                                    
                                     BindGridForSpecification();
@@ -1287,7 +1289,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                         strouper = dbobj.dbManager.Parameters[9].Value.ToString().Trim();
                     clsFunction clsfunc = new clsFunction();
                     DateTime dtime = DateTime.Now;
-                    string strdtime = dtime.ToString("MM/dd/yy hh:mm");
+                    string strdtime = dtime.ToString("MM/dd/yy HH:mm");
                     clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.testType), NewTestTypeid, strouper, Convert.ToInt32(clsFunction.eActionComment.TestTypeCreated), "Test Type Added");
                     dbobj.dbManager.Close();
                     //To Auto Add Test Type in the new Grades
@@ -1311,7 +1313,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                         strouper = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                         dtime = DateTime.Now;
-                        strdtime = dtime.ToString("MM/dd/yy hh:mm");
+                        strdtime = dtime.ToString("MM/dd/yy HH:mm");
                         clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, strouper, Convert.ToInt32(clsFunction.eActionComment.Created), "TestType Added");
                         pnlNewTestType.Style.Add("display", "none");
                         stralert = "Record Saved Successfully. ";
@@ -1335,6 +1337,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            script = "<script language=\"javascript\">" + "alert('" + HttpUtility.JavaScriptStringEncode("Test Type Not Saved: " + ex.Message) + "'); </script>";
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessage", script, false);
         }
         finally
         {
@@ -1475,6 +1479,10 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         if (!chk.Checked && !arrlst_DeleteCatID.Contains(intTestTypeId))
         {
             arrlst_DeleteCatID.Add(intTestTypeId);
+        }
+        else if (chk.Checked)
+        {
+            arrlst_DeleteCatID.Remove(intTestTypeId);
         }
         this.ViewState["DeleteCatID"] = arrlst_DeleteCatID;
         upGradeMaster.Update();
@@ -1617,7 +1625,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     if (dtedittesttype.Rows.Count > 0)
                     {
 
-                        for (int index = 0; index < dtedittesttype.Rows.Count; index++)
+                        for (int index = dtedittesttype.Rows.Count - 1; index >= 0; index--)
                         {
 
                             if (Convert.ToString(dtedittesttype.Rows[index]["TestTypeID"]) == intTestTypeId.ToString())
@@ -1737,7 +1745,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
                         clsFunction clsfunc = new clsFunction();
                         DateTime dtime = DateTime.Now;
-                        string strdtime = dtime.ToString("MM/dd/yy hh:mm");
+                        string strdtime = dtime.ToString("MM/dd/yy HH:mm");
                         clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, stroperation, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
 
 
@@ -1812,7 +1820,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     strouper = dbobj.dbManager.Parameters[7].Value.ToString().Trim();
                 clsFunction clsfunc = new clsFunction();
                 DateTime dtime = DateTime.Now;
-                string strdtime = dtime.ToString("MM/dd/yy hh:mm");
+                string strdtime = dtime.ToString("MM/dd/yy HH:mm");
                 clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.tastcategory), Newcategoryid, strouper, Convert.ToInt32(clsFunction.eActionComment.TestCategoryCreated), "Received");
                 BindTestCategory();
                 BindTestCategoryForNewGrade();
@@ -1841,6 +1849,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            script = "<script language=\"javascript\">" + "alert('" + HttpUtility.JavaScriptStringEncode("Test Category Not Saved: " + ex.Message) + "'); </script>";
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessage", script, false);
         }
         finally
         {
@@ -1886,7 +1896,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-            
+            string script = "<script language=\"javascript\">" + "alert('" + HttpUtility.JavaScriptStringEncode("Test Categories Could Not Be Loaded: " + ex.Message) + "'); </script>";
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "LoadError", script, false);
         }
         finally
         {
@@ -1926,7 +1937,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            string script = "<script language=\"javascript\">" + "alert('" + HttpUtility.JavaScriptStringEncode("Test Types Could Not Be Loaded: " + ex.Message) + "'); </script>";
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "LoadError", script, false);
         }
         finally
         {
@@ -2191,7 +2203,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
                     if (dttest.Rows.Count > 0)
                     {
-                        for (int index = 0; index < dttest.Rows.Count; index++)
+                        for (int index = dttest.Rows.Count - 1; index >= 0; index--)
                         {
 
                             if (Convert.ToString(dttest.Rows[index]["TestTypeID"]) == intTestTypeId.ToString())
@@ -2225,6 +2237,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         bool booleditcat = false;
         bool booleditgradedesc = false;
         bool booleditTesty = false;
+        bool booltesttypeinuse = false;
         int intSpecID = 0;
         if (txtSpecification.Text != "")
         {
@@ -2266,7 +2279,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
                 dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
                 dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbGradeMaster");
-                if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1" && booleditcat == false)  // it means it is updated successfully
+                if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1")  // it means it is updated successfully
                 {
                     booleditcat = true;
                 }
@@ -2305,13 +2318,13 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbGradeMaster");
-                    if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "0" && booleditTesty == false)  // it means it is updated successfully
+                    if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "0")  // it means it is updated successfully
                     {
                         booleditTesty = true;
                     }
                     else
                     {
-                        booleditTesty = false;
+                        booltesttypeinuse = true;
                     }
                     dbobj.dbManager.Close();
                     dbobj.dbManager.Dispose();
@@ -2380,7 +2393,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagesdfsf", script, false);
 
             }
-            if (booleditTesty != true)
+            if (booltesttypeinuse == true)
             {
                 string msg = "Can\\'t Delete TestType Because It Is In Use";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
@@ -2501,6 +2514,10 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         if (!chk.Checked && !arrlst_DeleteTestTypeID.Contains(intTestTypeId))
         {
             arrlst_DeleteTestTypeID.Add(intTestTypeId);
+        }
+        else if (chk.Checked)
+        {
+            arrlst_DeleteTestTypeID.Remove(intTestTypeId);
         }
         this.ViewState["DeleteTestTypeID"] = arrlst_DeleteTestTypeID;
         upGradeMaster.Update();

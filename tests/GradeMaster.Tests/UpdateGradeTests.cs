@@ -8,8 +8,8 @@ public class UpdateGradeTests
         Site.Scalar("INSERT INTO tbElementDetails (ParaID, GradeID) VALUES (1, @g)", ("@g", gradeId));
 
     private static string Rows(Fixture f) =>
-        (string)Site.Scalar("SELECT GROUP_CONCAT(CONCAT(TestTypeID, ':', GradeDescription) ORDER BY TestTypeID) FROM tbGradeMaster WHERE SpecID = @s AND GradeCode = @g",
-            ("@s", f.SpecId), ("@g", f.Grade));
+        Site.Scalar("SELECT GROUP_CONCAT(CONCAT(TestTypeID, ':', GradeDescription) ORDER BY TestTypeID) FROM tbGradeMaster WHERE SpecID = @s AND GradeCode = @g",
+            ("@s", f.SpecId), ("@g", f.Grade)) as string;
 
     private static List<string> Listed(Browser browser) => browser.Rows("GridEditSelectedTestType").Select(r => Browser.Cells(r).Last()).ToList();
 
@@ -40,6 +40,40 @@ public class UpdateGradeTests
         browser = Steps.OpenGrade(f);
         Assert.Equal(new[] { f.TestType, Name(e) }.Order(), Listed(browser).Order());
         Assert.Equal("New", browser.Value("txteditGradeDesc"));
+    }
+
+    [Fact]
+    public void Update_removes_each_unchecked_category_and_keeps_one_checked_again()
+    {
+        var f = Site.NewSpecification();
+        var other = Site.NewSpecification();
+        var again = Site.NewSpecification();
+        Site.AddGrade(f);
+        Site.AddToGrade(f, other.TestTypeId);
+        Site.AddToGrade(f, again.TestTypeId);
+        var browser = Steps.OpenGrade(f);
+        Check(browser, "grdCat", f.Category, "chkdefault", false);
+        Check(browser, "grdCat", other.Category, "chkdefault", false);
+        Check(browser, "grdCat", again.Category, "chkdefault", false);
+        Check(browser, "grdCat", again.Category, "chkdefault", true);
+        browser.Click("btnUpdateGradeCat");
+        Assert.Equal(["Grade Updated Successfully"], browser.Alerts());
+        Assert.Equal($"{again.TestTypeId}:", Rows(f));
+    }
+
+    [Fact]
+    public void Update_removes_each_unchecked_test_type()
+    {
+        var f = Site.NewSpecification();
+        int b = Site.NewTestType(f.CategoryId, Site.Unique("Type"));
+        Site.AddGrade(f);
+        Site.AddToGrade(f, b);
+        var browser = Steps.OpenGrade(f);
+        Check(browser, "gridTesstType", f.TestType, "chksetdefault", false);
+        Check(browser, "gridTesstType", Name(b), "chksetdefault", false);
+        browser.Click("btnUpdateGradeCat");
+        Assert.Equal(["Grade Updated Successfully"], browser.Alerts());
+        Assert.Null(Rows(f));
     }
 
     [Fact]
