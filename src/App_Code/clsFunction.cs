@@ -21,18 +21,24 @@ public class clsFunction
     public void Insert_AuditData(int userId, string actionDate, int actionCategory, int itemId, string tableName, int actionComment, string remark)
     {
         AccessDB dbobj = new AccessDB();
-        dbobj.dbManager.Open();
-        dbobj.dbManager.CreateParameters(7);
-        dbobj.dbManager.AddParameters(0, "@UserID", userId, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(1, "@ActionDate", actionDate, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(2, "@ActionCategory", actionCategory, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(3, "@ItemID", itemId, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(4, "@TableName", tableName, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(5, "@ActionComment", actionComment, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(6, "@Remark", remark, ParameterDirection.Input);
-        dbobj.dbManager.ExecuteNonQuery(CommandType.Text,
-            "INSERT INTO tbAuditData (UserID, ActionDate, ActionCategory, ItemID, TableName, ActionComment, Remark) " +
-            "VALUES (@UserID, @ActionDate, @ActionCategory, @ItemID, @TableName, @ActionComment, @Remark)");
-        dbobj.dbManager.Dispose();
+        try
+        {
+            dbobj.dbManager.Open();
+            dbobj.dbManager.CreateParameters(7);
+            dbobj.dbManager.AddParameters(0, "@UserID", userId, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(1, "@ActionDate", actionDate, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@ActionCategory", actionCategory, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(3, "@ItemID", itemId, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(4, "@TableName", tableName, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(5, "@ActionComment", actionComment, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(6, "@Remark", remark, ParameterDirection.Input);
+            dbobj.dbManager.ExecuteNonQuery(CommandType.Text,
+                "INSERT INTO tbAuditData (UserID, ActionDate, ActionCategory, ItemID, TableName, ActionComment, Remark) " +
+                "VALUES (@UserID, @ActionDate, @ActionCategory, @ItemID, @TableName, @ActionComment, @Remark)");
+        }
+        finally
+        {
+            dbobj.dbManager.Dispose();
+        }
     }
 }
