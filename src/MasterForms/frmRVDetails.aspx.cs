@@ -979,7 +979,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         {
             string strpara = "Enter Para Name ";
             string strscriptpara = "<script language=\"javascript\">" + "alert('" + strpara + "');" + " </script>";
-            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "ff", strscriptpara, false);
+            ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "ParaName", strscriptpara, false);
             return false;
 
         }
@@ -2287,7 +2287,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 {
                     string msg = "Can\\'t Delete Category Because It Is In Use";
                     string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
-                    ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagefdsghd", script, false);
+                    ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "CategoryInUse", script, false);
                 }
                 dbobj.dbManager.Close();
                 dbobj.dbManager.Dispose();
@@ -2375,7 +2375,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             {
                 string msg = "Grade Updated Successfully";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
-                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagecxfgju", script, false);
+                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "GradeUpdated", script, false);
             }
             if (booleditgradedesc == false)
             {
@@ -2383,21 +2383,21 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             {
                 string msg = "Grade Updated Successfully";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
-                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagewerwer", script, false);
+                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "GradeUpdated", script, false);
 
             }
             else if (booleditTesty == true)
             {
                 string msg = "Grade Updated Successfully";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
-                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessagesdfsf", script, false);
+                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "GradeUpdated", script, false);
 
             }
             if (booltesttypeinuse == true)
             {
                 string msg = "Can\\'t Delete TestType Because It Is In Use";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
-                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "UserMessage1234", script, false);
+                ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "TestTypeInUse", script, false);
             }
             
             }
