@@ -6,7 +6,7 @@ public class clsFunction
     public enum eActionCategory
     {
         grademaster = 1,
-        tastcategory = 2,
+        testCategory = 2,
         testType = 3
     }
 

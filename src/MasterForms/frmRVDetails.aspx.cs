@@ -20,7 +20,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     DataTable dtnewGradetesttype = new DataTable();
     AccessDB dbobj = new AccessDB();
     DataTable dtTestType = new DataTable();
-    string stroperation = "";
+    string strtablename = "";
    
     ArrayList arrlst_DeleteCatID = new ArrayList();
     ArrayList arrlst_DeleteTestTypeID = new ArrayList();
@@ -144,7 +144,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
     private void FillTestCategory()
     {
-        int intNID = 0;
+        int intSpecID = 0;
 
         if (txtSpecification.Text != "")
         {
@@ -157,22 +157,22 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
-            intNID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
+            intSpecID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
 
 
-            if (intNID != 0)
+            if (intSpecID != 0)
             {
-                ViewState["SpecID"] = intNID.ToString();
+                ViewState["SpecID"] = intSpecID.ToString();
             }
 
         }
-        if (ddlGrade.SelectedIndex > 0 && ddlGrade.SelectedValue != "Select" && intNID != 0)
+        if (ddlGrade.SelectedIndex > 0 && ddlGrade.SelectedValue != "Select" && intSpecID != 0)
         {
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(9);
             dbobj.dbManager.AddParameters(0, "@flag", 9, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecID", intNID, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
@@ -196,7 +196,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         try
         {
-            DataSet dscat = new DataSet();
+            DataSet dstype = new DataSet();
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(10);
             dbobj.dbManager.AddParameters(0, "@flag", 13, ParameterDirection.Input);
@@ -210,11 +210,11 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(8, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(9, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
 
-            dscat = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestTypeMaster");
+            dstype = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestTypeMaster");
 
-            if (dscat.Tables.Count != 0)
+            if (dstype.Tables.Count != 0)
             {
-                gridTesstType.DataSource = dscat;
+                gridTesstType.DataSource = dstype;
                 gridTesstType.DataBind();
                 gridTesstType.Columns[2].Visible = false;
             }
@@ -319,7 +319,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     }
     private void BindCategoryNewGrade()
     {
-        int NID = 0;
+        int intSpecID = 0;
         if (txtSpecification.Text != "")
         {
             dbobj.dbManager.Open();
@@ -331,22 +331,22 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
-            NID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
+            intSpecID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
 
 
-            if (NID != 0)
+            if (intSpecID != 0)
             {
-                ViewState["SpecID"] = NID.ToString();
+                ViewState["SpecID"] = intSpecID.ToString();
             }
 
         }
-        if (NID != 0)
+        if (intSpecID != 0)
         {
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(9);
             dbobj.dbManager.AddParameters(0, "@flag", 9, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecID", NID, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
@@ -372,43 +372,43 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     upGradeMaster.Update();
 
                 }
-                DataRow[] selectedRowsdata = null;
+                DataRow[] selectedRows = null;
                 DataTable table = new DataTable();
                 DataTable newTable = new DataTable();
                 if (table.Columns.Count == 0)
                 {
-                    DataColumn myDataColumndummy = new DataColumn();
-                    myDataColumndummy.ColumnName = "TestTypeID";
-                    table.Columns.Add(myDataColumndummy);
-                    myDataColumndummy = new DataColumn();
-                    myDataColumndummy.ColumnName = "TestCatID";
-                    table.Columns.Add(myDataColumndummy);
-                    myDataColumndummy = new DataColumn();
-                    myDataColumndummy.ColumnName = "TestCatNm";
-                    table.Columns.Add(myDataColumndummy);
-                    myDataColumndummy = new DataColumn();
-                    myDataColumndummy.ColumnName = "TestTypeNm";
-                    table.Columns.Add(myDataColumndummy);
+                    DataColumn myDataColumnSelected = new DataColumn();
+                    myDataColumnSelected.ColumnName = "TestTypeID";
+                    table.Columns.Add(myDataColumnSelected);
+                    myDataColumnSelected = new DataColumn();
+                    myDataColumnSelected.ColumnName = "TestCatID";
+                    table.Columns.Add(myDataColumnSelected);
+                    myDataColumnSelected = new DataColumn();
+                    myDataColumnSelected.ColumnName = "TestCatNm";
+                    table.Columns.Add(myDataColumnSelected);
+                    myDataColumnSelected = new DataColumn();
+                    myDataColumnSelected.ColumnName = "TestTypeNm";
+                    table.Columns.Add(myDataColumnSelected);
                     Session["EditGradeTestType"] = table;
                 }
 
                 if (ds.Tables.Count > 0 && ds.Tables[1].Rows.Count > 0)
                 {
                     dtnewGradetesttype = ds.Tables[1];
-                    selectedRowsdata = dtnewGradetesttype.Select("SetDefault=1");
-                    if (selectedRowsdata != null)
+                    selectedRows = dtnewGradetesttype.Select("SetDefault=1");
+                    if (selectedRows != null)
                     {
-                        if (selectedRowsdata.Length > 0)
+                        if (selectedRows.Length > 0)
                         {
-                            DataRow myDataRowdummy = null;
-                            for (int j = 0; j < selectedRowsdata.Length; j++)
+                            DataRow myDataRowSelected = null;
+                            for (int j = 0; j < selectedRows.Length; j++)
                             {
-                                myDataRowdummy = table.NewRow();
-                                myDataRowdummy["TestTypeID"] = selectedRowsdata[j].ItemArray[0].ToString();
-                                myDataRowdummy["TestCatID"] = selectedRowsdata[j].ItemArray[3].ToString();
-                                myDataRowdummy["TestCatNm"] = selectedRowsdata[j].ItemArray[4].ToString();
-                                myDataRowdummy["TestTypeNm"] = selectedRowsdata[j].ItemArray[1].ToString();
-                                table.Rows.Add(myDataRowdummy);
+                                myDataRowSelected = table.NewRow();
+                                myDataRowSelected["TestTypeID"] = selectedRows[j].ItemArray[0].ToString();
+                                myDataRowSelected["TestCatID"] = selectedRows[j].ItemArray[3].ToString();
+                                myDataRowSelected["TestCatNm"] = selectedRows[j].ItemArray[4].ToString();
+                                myDataRowSelected["TestTypeNm"] = selectedRows[j].ItemArray[1].ToString();
+                                table.Rows.Add(myDataRowSelected);
                             }
                         }
                         Session["EditGradeTestType"] = table;
@@ -483,7 +483,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     protected void ddlGrade_SelectedIndexChanged(object sender, EventArgs e)
     {
         lblTestTypeTitle.Text = "";
-        int intNID = 0;
+        int intSpecID = 0;
         DataSet dsedit = new DataSet();
         btnAddCategory.Enabled = true;
         txteditGradeDesc.Text = "";
@@ -499,11 +499,11 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(6, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
-            intNID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
+            intSpecID = Convert.ToInt32(dbobj.dbManager.ExecuteScalar(CommandType.StoredProcedure, "sp_tbSpecification"));
 
-            if (intNID != 0)
+            if (intSpecID != 0)
             {
-                ViewState["SpecID"] = intNID.ToString();
+                ViewState["SpecID"] = intSpecID.ToString();
             }
         }
         if (ddlGrade.SelectedIndex > 0)
@@ -511,13 +511,13 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             Session["EditGradeTestType"] = null;
             if (ddlGrade.SelectedValue != "Select")
             {
-                if (intNID!=0)
+                if (intSpecID!=0)
                 {
                     dbobj.dbManager.Open();
                     dbobj.dbManager.CreateParameters(9);
                     dbobj.dbManager.AddParameters(0, "@flag", 9, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(2, "@SpecID", intNID, ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
@@ -554,7 +554,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.CreateParameters(9);
                     dbobj.dbManager.AddParameters(0, "@flag", 13, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(2, "@SpecID", intNID, ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
@@ -670,17 +670,17 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         DataTable dtnewrow = null;
 
         dtnewrow = (DataTable)ViewState["CurrentTable"];
-        DataRow NewRowparaid = null;
-        NewRowparaid = dtnewrow.NewRow();
-        NewRowparaid["ParaID"] = "0";
-        NewRowparaid["TestTypeID"] = "0";
-        NewRowparaid["ParaNm"] = "No Para";
-        NewRowparaid["MinValue"] = "0";
-        NewRowparaid["MaxValue"] = "0";
-        NewRowparaid["SetDefault"] = "False";
-        NewRowparaid["ParaDataType"] = "0";
+        DataRow myDataRowpara = null;
+        myDataRowpara = dtnewrow.NewRow();
+        myDataRowpara["ParaID"] = "0";
+        myDataRowpara["TestTypeID"] = "0";
+        myDataRowpara["ParaNm"] = "No Para";
+        myDataRowpara["MinValue"] = "0";
+        myDataRowpara["MaxValue"] = "0";
+        myDataRowpara["SetDefault"] = "False";
+        myDataRowpara["ParaDataType"] = "0";
 
-        dtnewrow.Rows.Add(NewRowparaid);
+        dtnewrow.Rows.Add(myDataRowpara);
         ViewState["CurrentTable"] = dtnewrow;
 
         if (gridPara.Rows.Count > 0)
@@ -1161,19 +1161,19 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             HiddenField paratype = (HiddenField)e.Row.Cells[7].Controls[1];
             e.Row.Cells[6].Attributes.Add("onclick", "javascript:return confirm('Are you sure about deleting Para?');");
 
-            TextBox txt = (TextBox)e.Row.Cells[2].Controls[1];
-            TextBox txt1 = (TextBox)e.Row.Cells[3].Controls[1];
+            TextBox txtmin = (TextBox)e.Row.Cells[2].Controls[1];
+            TextBox txtmax = (TextBox)e.Row.Cells[3].Controls[1];
 
             if (paratype.Value.ToString() != "1")
             {
-                txt.Text = "";
-                txt1.Text = "";
-                txt.BackColor = Color.Transparent;
-                txt.BorderStyle = BorderStyle.None;
-                txt.Attributes.Add("readonly", "readonly");
-                txt1.BackColor = Color.Transparent;
-                txt1.BorderStyle = BorderStyle.None;
-                txt1.Attributes.Add("readonly", "readonly");
+                txtmin.Text = "";
+                txtmax.Text = "";
+                txtmin.BackColor = Color.Transparent;
+                txtmin.BorderStyle = BorderStyle.None;
+                txtmin.Attributes.Add("readonly", "readonly");
+                txtmax.BackColor = Color.Transparent;
+                txtmax.BorderStyle = BorderStyle.None;
+                txtmax.Attributes.Add("readonly", "readonly");
             }
 
             else if (paratype.Value.ToString() == "1")
@@ -1188,7 +1188,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         string script = string.Empty;
         string stralert = string.Empty;
-        int intitemid = 0;
+        int intTestTypeId = 0;
         if(Session["GradeTestType"] !=null )
         {
                 dttest = (DataTable)Session["GradeTestType"];
@@ -1196,7 +1196,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 {
                             for (int i = 0; i < dttest.Rows.Count; i++)
                             {
-                                intitemid = Convert.ToInt32(Convert.ToString(dttest.Rows[i]["TestTypeID"]));
+                                intTestTypeId = Convert.ToInt32(Convert.ToString(dttest.Rows[i]["TestTypeID"]));
                             if (Convert.ToString(ViewState["SpecID"]) != "")
                             {
                                 dbobj.dbManager.Open();
@@ -1204,7 +1204,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                                 dbobj.dbManager.AddParameters(0, "@flag", 1, ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"].ToString()), ParameterDirection.Input);
-                                dbobj.dbManager.AddParameters(3, "@TestTypeID", intitemid, ParameterDirection.Input);
+                                dbobj.dbManager.AddParameters(3, "@TestTypeID", intTestTypeId, ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(txtGradeCode.Text), ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(5, "@GradeDescription", txtGradeDesc.Text, ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
@@ -1216,12 +1216,12 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                                     if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
                                         newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));                                  
                                     if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
-                                        stroperation = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
+                                        strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                                     clsFunction clsfunc = new clsFunction();
                                     DateTime dtime = DateTime.Now;
                                     string strdtime = dtime.ToString("MM/dd/yy HH:mm");
-                                    clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, stroperation, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
+                                    clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, strtablename, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
                                     pnlNewGrade.Style.Add("display", "none");                                    
                                     BindGridForSpecification();
                                     ddlGrade.SelectedValue = txtGradeCode.Text;
@@ -1281,16 +1281,16 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbTestTypeMaster");
                 if (dbobj.dbManager.Parameters[7].Value.ToString().Trim() == "1")
                 { // to check if Test Type saved successfully
-                    string strouper = "";
+                    string strtablename = "";
                     
                     if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
                         NewTestTypeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()));                    
                     if (Convert.ToString(dbobj.dbManager.Parameters[9].Value.ToString().Trim()) != "")
-                        strouper = dbobj.dbManager.Parameters[9].Value.ToString().Trim();
+                        strtablename = dbobj.dbManager.Parameters[9].Value.ToString().Trim();
                     clsFunction clsfunc = new clsFunction();
                     DateTime dtime = DateTime.Now;
                     string strdtime = dtime.ToString("MM/dd/yy HH:mm");
-                    clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.testType), NewTestTypeid, strouper, Convert.ToInt32(clsFunction.eActionComment.TestTypeCreated), "Test Type Added");
+                    clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.testType), NewTestTypeid, strtablename, Convert.ToInt32(clsFunction.eActionComment.TestTypeCreated), "Test Type Added");
                     dbobj.dbManager.Close();
                     //To Auto Add Test Type in the new Grades
                     dbobj.dbManager.Open();
@@ -1310,11 +1310,11 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                         if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
                             newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));
                         if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
-                        strouper = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
+                        strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                         dtime = DateTime.Now;
                         strdtime = dtime.ToString("MM/dd/yy HH:mm");
-                        clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, strouper, Convert.ToInt32(clsFunction.eActionComment.Created), "TestType Added");
+                        clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, strtablename, Convert.ToInt32(clsFunction.eActionComment.Created), "TestType Added");
                         pnlNewTestType.Style.Add("display", "none");
                         stralert = "Record Saved Successfully. ";
                         script = "<script language=\"javascript\">" + "alert('" + stralert + "'); </script>";
@@ -1454,35 +1454,35 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         GridViewRow Gridrow = (((Control)e.CommandSource).NamingContainer as GridViewRow);
         if (Gridrow.RowIndex == -1)
             return;
-        int intItemId = 0;
+        int intTestTypeId = 0;
         int intGradeID = 0;
-        intItemId = int.Parse(gridTesstType.DataKeys[Gridrow.RowIndex].Value.ToString());
-        ViewState["TestTypeID"] = intItemId.ToString();
-        intGradeID = getGradeID(intItemId);
+        intTestTypeId = int.Parse(gridTesstType.DataKeys[Gridrow.RowIndex].Value.ToString());
+        ViewState["TestTypeID"] = intTestTypeId.ToString();
+        intGradeID = getGradeID(intTestTypeId);
         ViewState["GradeID"] = Convert.ToString(intGradeID);
         gridPara.Visible = true;       
         lblTestTypeTitle.Text = e.CommandName.ToString();
-        BindPara(intItemId);
-        BindNewPara(intItemId);
+        BindPara(intTestTypeId);
+        BindNewPara(intTestTypeId);
     }
     
     protected void chkGrdcat_CheckedChanged(object sender, EventArgs e)
     {
-        int intTestTypeId = 0;
+        int intcategoryId = 0;
         CheckBox chk = (CheckBox)sender;
-        intTestTypeId = Convert.ToInt16(grdCat.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
+        intcategoryId = Convert.ToInt16(grdCat.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
 
 
         DataRow[] selectedRows = null;
         if (Convert.ToString(this.ViewState["DeleteCatID"]) != "")
             arrlst_DeleteCatID = (ArrayList)this.ViewState["DeleteCatID"];
-        if (!chk.Checked && !arrlst_DeleteCatID.Contains(intTestTypeId))
+        if (!chk.Checked && !arrlst_DeleteCatID.Contains(intcategoryId))
         {
-            arrlst_DeleteCatID.Add(intTestTypeId);
+            arrlst_DeleteCatID.Add(intcategoryId);
         }
         else if (chk.Checked)
         {
-            arrlst_DeleteCatID.Remove(intTestTypeId);
+            arrlst_DeleteCatID.Remove(intcategoryId);
         }
         this.ViewState["DeleteCatID"] = arrlst_DeleteCatID;
         upGradeMaster.Update();
@@ -1510,7 +1510,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             {
                 for (int index = 0; index < dttest.Rows.Count; index++)
                 {
-                    selectedRows = dttest.Select("TestCatID <>" + intTestTypeId);
+                    selectedRows = dttest.Select("TestCatID <>" + intcategoryId);
                 }
             }
         }
@@ -1741,12 +1741,12 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                             newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));
 
                         if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
-                            stroperation = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
+                            strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                         clsFunction clsfunc = new clsFunction();
                         DateTime dtime = DateTime.Now;
                         string strdtime = dtime.ToString("MM/dd/yy HH:mm");
-                        clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, stroperation, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
+                        clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.grademaster), newGradeid, strtablename, Convert.ToInt32(clsFunction.eActionComment.Created), "Received");
 
 
                         foreach (GridViewRow item in gridnewpara.Rows)
@@ -1812,16 +1812,16 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
             if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() == "1")
             {   // It means it is saved successfully 
-                int Newcategoryid=0; string strouper = "";
+                int Newcategoryid=0; string strtablename = "";
                 if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) != "")
                     Newcategoryid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()));
 
                 if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
-                    strouper = dbobj.dbManager.Parameters[7].Value.ToString().Trim();
+                    strtablename = dbobj.dbManager.Parameters[7].Value.ToString().Trim();
                 clsFunction clsfunc = new clsFunction();
                 DateTime dtime = DateTime.Now;
                 string strdtime = dtime.ToString("MM/dd/yy HH:mm");
-                clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.tastcategory), Newcategoryid, strouper, Convert.ToInt32(clsFunction.eActionComment.TestCategoryCreated), "Received");
+                clsfunc.Insert_AuditData(Convert.ToInt32(Session["UserId"]), strdtime, Convert.ToInt32(clsFunction.eActionCategory.testCategory), Newcategoryid, strtablename, Convert.ToInt32(clsFunction.eActionComment.TestCategoryCreated), "Received");
                 BindTestCategory();
                 BindTestCategoryForNewGrade();
                 FillTestType();
@@ -1909,7 +1909,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         try
         {
-            DataSet dscat = new DataSet();
+            DataSet dstype = new DataSet();
             dbobj.dbManager.Open();
             dbobj.dbManager.CreateParameters(10);
             dbobj.dbManager.AddParameters(0, "@flag", 2, ParameterDirection.Input);
@@ -1923,12 +1923,12 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(8, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(9, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
 
-            dscat = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestTypeMaster");
-            if (dscat.Tables.Count != 0)
+            dstype = dbobj.dbManager.ExecuteDataSet(CommandType.StoredProcedure, "sp_tbTestTypeMaster");
+            if (dstype.Tables.Count != 0)
             {
-                if(dscat.Tables [0].Rows.Count > 0)
+                if(dstype.Tables [0].Rows.Count > 0)
                 {
-                    gridGradeTesstType.DataSource = dscat;
+                    gridGradeTesstType.DataSource = dstype;
                     gridGradeTesstType.DataBind();
                     gridGradeTesstType.Columns[2].Visible = false;
                     upGradeInfo.Update();
@@ -2236,7 +2236,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         bool booleditcat = false;
         bool booleditgradedesc = false;
-        bool booleditTesty = false;
+        bool booledittesttype = false;
         bool booltesttypeinuse = false;
         int intSpecID = 0;
         if (txtSpecification.Text != "")
@@ -2320,7 +2320,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbGradeMaster");
                     if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "0")  // it means it is updated successfully
                     {
-                        booleditTesty = true;
+                        booledittesttype = true;
                     }
                     else
                     {
@@ -2386,7 +2386,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 ScriptManager.RegisterStartupScript(this.Page, typeof(System.Web.UI.Page), "GradeUpdated", script, false);
 
             }
-            else if (booleditTesty == true)
+            else if (booledittesttype == true)
             {
                 string msg = "Grade Updated Successfully";
                 string script = "<script language=\"javascript\">" + "alert('" + msg + "'); </script>";
