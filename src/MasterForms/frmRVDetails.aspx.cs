@@ -108,7 +108,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dbobj.dbManager.AddParameters(0, "@flag", 10, ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(1, "@GradeID",intGradeID,  ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"]), ParameterDirection.Input);
-                dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(testtypeid), ParameterDirection.Input);
+                dbobj.dbManager.AddParameters(3, "@TestTypeID", testtypeid, ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(4, "@GradeCode", "", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
@@ -152,7 +152,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -174,7 +174,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -326,7 +326,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -348,7 +348,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -494,7 +494,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -519,7 +519,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -556,7 +556,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -644,7 +644,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         dbobj.dbManager.AddParameters(1, "@GradeID", 0, ParameterDirection.Input);
         dbobj.dbManager.AddParameters(2, "@SpecID", "0", ParameterDirection.Input);
         dbobj.dbManager.AddParameters(3, "@TestTypeID", "0", ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+        dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
         dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
         dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
         dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -654,9 +654,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
         while (dbobj.dbManager.DataReader.Read())
         {
-            if (Convert.ToString(dbobj.dbManager.DataReader["GradeDescription"].ToString()) != "")
+            if (dbobj.dbManager.DataReader["GradeDescription"].ToString() != "")
             {
-                txteditGradeDesc.Text = Convert.ToString(dbobj.dbManager.DataReader["GradeDescription"].ToString());
+                txteditGradeDesc.Text = dbobj.dbManager.DataReader["GradeDescription"].ToString();
             }
 
         }
@@ -801,7 +801,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(0, "@flag", 14, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", intGradeID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToString(ViewState["SpecID"]), ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(testtypeid), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(3, "@TestTypeID", testtypeid, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@GradeCode", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
@@ -930,7 +930,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(0, "@flag", 10, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", intGradeID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"]), ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(intTestTypeID), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(3, "@TestTypeID", intTestTypeID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@GradeCode", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
@@ -1067,7 +1067,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(0, "@flag", 10, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", intGradeID, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"]), ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(intTestTypeid), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(3, "@TestTypeID", intTestTypeid, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@GradeCode", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
@@ -1101,7 +1101,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1117,8 +1117,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(0, "@flag", 11, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(testtypeid), ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(3, "@TestTypeID", testtypeid, ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1164,7 +1164,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             TextBox txtmin = (TextBox)e.Row.Cells[2].Controls[1];
             TextBox txtmax = (TextBox)e.Row.Cells[3].Controls[1];
 
-            if (paratype.Value.ToString() != "1")
+            if (paratype.Value != "1")
             {
                 txtmin.Text = "";
                 txtmax.Text = "";
@@ -1176,7 +1176,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 txtmax.Attributes.Add("readonly", "readonly");
             }
 
-            else if (paratype.Value.ToString() == "1")
+            else if (paratype.Value == "1")
             {
                 lnkedit.Enabled = true;
             }
@@ -1196,7 +1196,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 {
                             for (int i = 0; i < dttest.Rows.Count; i++)
                             {
-                                intTestTypeId = Convert.ToInt32(Convert.ToString(dttest.Rows[i]["TestTypeID"]));
+                                intTestTypeId = Convert.ToInt32(dttest.Rows[i]["TestTypeID"]);
                             if (Convert.ToString(ViewState["SpecID"]) != "")
                             {
                                 dbobj.dbManager.Open();
@@ -1205,7 +1205,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                                 dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"].ToString()), ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(3, "@TestTypeID", intTestTypeId, ParameterDirection.Input);
-                                dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(txtGradeCode.Text), ParameterDirection.Input);
+                                dbobj.dbManager.AddParameters(4, "@GradeCode", txtGradeCode.Text, ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(5, "@GradeDescription", txtGradeDesc.Text, ParameterDirection.Input);
                                 dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                                 dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1213,9 +1213,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                                 dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbGradeMaster");
                                 if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1")  // IT Means it is saved successfully 
                                 {                                   
-                                    if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
-                                        newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));                                  
-                                    if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
+                                    if (dbobj.dbManager.Parameters[7].Value.ToString().Trim() != "")
+                                        newGradeid = Convert.ToInt32(dbobj.dbManager.Parameters[7].Value.ToString().Trim());                                  
+                                    if (dbobj.dbManager.Parameters[8].Value.ToString().Trim() != "")
                                         strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                                     clsFunction clsfunc = new clsFunction();
@@ -1283,9 +1283,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 { // to check if Test Type saved successfully
                     string strtablename = "";
                     
-                    if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
-                        NewTestTypeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()));                    
-                    if (Convert.ToString(dbobj.dbManager.Parameters[9].Value.ToString().Trim()) != "")
+                    if (dbobj.dbManager.Parameters[8].Value.ToString().Trim() != "")
+                        NewTestTypeid = Convert.ToInt32(dbobj.dbManager.Parameters[8].Value.ToString().Trim());                    
+                    if (dbobj.dbManager.Parameters[9].Value.ToString().Trim() != "")
                         strtablename = dbobj.dbManager.Parameters[9].Value.ToString().Trim();
                     clsFunction clsfunc = new clsFunction();
                     DateTime dtime = DateTime.Now;
@@ -1299,7 +1299,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"].ToString()), ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", NewTestTypeid, ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1307,9 +1307,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbGradeMaster");
                     if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1")
                     {   // It means it is saved successfully 
-                        if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
-                            newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));
-                        if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
+                        if (dbobj.dbManager.Parameters[7].Value.ToString().Trim() != "")
+                            newGradeid = Convert.ToInt32(dbobj.dbManager.Parameters[7].Value.ToString().Trim());
+                        if (dbobj.dbManager.Parameters[8].Value.ToString().Trim() != "")
                         strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                         dtime = DateTime.Now;
@@ -1364,7 +1364,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         LinkButton lnkcatname = (LinkButton)e.CommandSource;
         int TestCatID = 0;
         int intSpecID = 0;
-        if (txtSpecification.Text != "" && txtSpecification.Text != "Type Alphabet to Get Specification List" && ddlGrade.SelectedValue.ToString() != "Select")
+        if (txtSpecification.Text != "" && txtSpecification.Text != "Type Alphabet to Get Specification List" && ddlGrade.SelectedValue != "Select")
         {
 
             if (chkdefault.Checked)
@@ -1391,7 +1391,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.CreateParameters(7);
                     dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
                     dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1410,8 +1410,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dbobj.dbManager.AddParameters(0, "@flag", 13, ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
-                dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(TestCatID), ParameterDirection.Input);
-                dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                dbobj.dbManager.AddParameters(3, "@TestTypeID", TestCatID, ParameterDirection.Input);
+                dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                 dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -1461,7 +1461,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         intGradeID = getGradeID(intTestTypeId);
         ViewState["GradeID"] = Convert.ToString(intGradeID);
         gridPara.Visible = true;       
-        lblTestTypeTitle.Text = e.CommandName.ToString();
+        lblTestTypeTitle.Text = e.CommandName;
         BindPara(intTestTypeId);
         BindNewPara(intTestTypeId);
     }
@@ -1470,7 +1470,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         int intcategoryId = 0;
         CheckBox chk = (CheckBox)sender;
-        intcategoryId = Convert.ToInt16(grdCat.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
+        intcategoryId = Convert.ToInt16(grdCat.DataKeys[((GridViewRow)chk.Parent.Parent).RowIndex].Value);
 
 
         DataRow[] selectedRows = null;
@@ -1569,9 +1569,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         int intTestcatID = 0;
         DataTable newTable = new DataTable();
         CheckBox chk = (CheckBox)sender;
-        GridViewRow Gridrow = (GridViewRow)(((CheckBox)sender).Parent.Parent);
-        intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Values[0]);
-        intTestcatID = Convert.ToInt16(gridTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Values[1]);
+        GridViewRow Gridrow = (GridViewRow)chk.Parent.Parent;
+        intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[Gridrow.RowIndex].Values[0]);
+        intTestcatID = Convert.ToInt16(gridTesstType.DataKeys[Gridrow.RowIndex].Values[1]);
         if (dtedittesttype.Columns.Count == 0)
         {
             Column = new DataColumn();
@@ -1708,7 +1708,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                         dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
                         dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
                         dbobj.dbManager.ExecuteNonQuery(CommandType.StoredProcedure, "sp_tbElementDetails");
-                        if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) == "1")
+                        if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1")
                         {
                             dbobj.dbManager.Close();                            
                             dbobj.dbManager.Dispose();
@@ -1719,7 +1719,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             else
             {
 
-                if (Convert.ToString(ViewState["SpecID"].ToString()) != "" && Convert.ToString(ViewState["TestTypeID"]) != "")
+                if (ViewState["SpecID"].ToString() != "" && Convert.ToString(ViewState["TestTypeID"]) != "")
                 {
                     dbobj.dbManager.Open();
                     dbobj.dbManager.CreateParameters(9);
@@ -1737,10 +1737,10 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() == "1")  // IT Means it is saved successfully 
                     {
 
-                        if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
-                            newGradeid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()));
+                        if (dbobj.dbManager.Parameters[7].Value.ToString().Trim() != "")
+                            newGradeid = Convert.ToInt32(dbobj.dbManager.Parameters[7].Value.ToString().Trim());
 
-                        if (Convert.ToString(dbobj.dbManager.Parameters[8].Value.ToString().Trim()) != "")
+                        if (dbobj.dbManager.Parameters[8].Value.ToString().Trim() != "")
                             strtablename = dbobj.dbManager.Parameters[8].Value.ToString().Trim();
 
                         clsFunction clsfunc = new clsFunction();
@@ -1803,7 +1803,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.AddParameters(1, "@TestCatId", "0", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(2, "@TestCatNm", txtTestCatNm.Text, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@TestCatDescription", txtTestCatDesc.Text, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(4, "@Quantity", Convert.ToInt32(fquan), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(4, "@Quantity", fquan, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(5, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(6, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
             dbobj.dbManager.AddParameters(7, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
@@ -1813,10 +1813,10 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             if (dbobj.dbManager.Parameters[5].Value.ToString().Trim() == "1")
             {   // It means it is saved successfully 
                 int Newcategoryid=0; string strtablename = "";
-                if (Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()) != "")
-                    Newcategoryid = Convert.ToInt32(Convert.ToString(dbobj.dbManager.Parameters[6].Value.ToString().Trim()));
+                if (dbobj.dbManager.Parameters[6].Value.ToString().Trim() != "")
+                    Newcategoryid = Convert.ToInt32(dbobj.dbManager.Parameters[6].Value.ToString().Trim());
 
-                if (Convert.ToString(dbobj.dbManager.Parameters[7].Value.ToString().Trim()) != "")
+                if (dbobj.dbManager.Parameters[7].Value.ToString().Trim() != "")
                     strtablename = dbobj.dbManager.Parameters[7].Value.ToString().Trim();
                 clsFunction clsfunc = new clsFunction();
                 DateTime dtime = DateTime.Now;
@@ -1962,7 +1962,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         DataTable newTable = new DataTable();
 
         CheckBox chk = (CheckBox)sender;
-        intcategoryId = Convert.ToInt16(gridGradeCategory.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
+        intcategoryId = Convert.ToInt16(gridGradeCategory.DataKeys[((GridViewRow)chk.Parent.Parent).RowIndex].Value);
         DataRow[] selectedRows = null;
         if (Session["GradeTestType"] != null && chk.Checked == false)
         {
@@ -2029,7 +2029,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         dbobj.dbManager.CreateParameters(10);
         dbobj.dbManager.AddParameters(0, "@flag", 12, ParameterDirection.Input);
         dbobj.dbManager.AddParameters(1, "@TestTypeId", 0, ParameterDirection.Input);
-        dbobj.dbManager.AddParameters(2, "@TestCatID", Convert.ToInt32(intcategoryId), ParameterDirection.Input);
+        dbobj.dbManager.AddParameters(2, "@TestCatID", intcategoryId, ParameterDirection.Input);
         dbobj.dbManager.AddParameters(3, "@TestTypeNm", "temp", ParameterDirection.Input);
         dbobj.dbManager.AddParameters(4, "@TestTypeDescription", 0, ParameterDirection.Input);
         dbobj.dbManager.AddParameters(5, "@Observation", 0, ParameterDirection.Input);
@@ -2149,9 +2149,9 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         int intTestcatID = 0;
         DataTable newTable = new DataTable();
         CheckBox chk = (CheckBox)sender;
-        GridViewRow Gridrow = (GridViewRow)(((CheckBox)sender).Parent.Parent);
-        intTestTypeId = Convert.ToInt16(gridGradeTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Values[0]);
-        intTestcatID = Convert.ToInt16(gridGradeTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Values[1]);
+        GridViewRow Gridrow = (GridViewRow)chk.Parent.Parent;
+        intTestTypeId = Convert.ToInt16(gridGradeTesstType.DataKeys[Gridrow.RowIndex].Values[0]);
+        intTestcatID = Convert.ToInt16(gridGradeTesstType.DataKeys[Gridrow.RowIndex].Values[1]);
         if (dttest.Columns.Count == 0)
         {
             Column = new DataColumn();
@@ -2246,7 +2246,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             dbobj.dbManager.CreateParameters(7);
             dbobj.dbManager.AddParameters(0, "@flag", 8, ParameterDirection.Input);
             dbobj.dbManager.AddParameters(1, "@SpecID", 0, ParameterDirection.Input);
-            dbobj.dbManager.AddParameters(2, "@SpecNm", Convert.ToString(txtSpecification.Text.Trim()), ParameterDirection.Input);
+            dbobj.dbManager.AddParameters(2, "@SpecNm", txtSpecification.Text.Trim(), ParameterDirection.Input);
             dbobj.dbManager.AddParameters(3, "@SpecDescription", "", ParameterDirection.Input);
             dbobj.dbManager.AddParameters(4, "@ResultId", 0, ParameterDirection.Output);
             dbobj.dbManager.AddParameters(5, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -2273,7 +2273,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(2, "@SpecID", "0", ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(3, "@TestTypeID", 0, ParameterDirection.Input);
-                dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(5, "@GradeDescription", arrlst_DeleteCatID[i].ToString(), ParameterDirection.Input);
                 dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                 dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -2312,7 +2312,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                     dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(2, "@SpecID", intSpecID, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(arrlst_DeleteTestTypeID[i].ToString()), ParameterDirection.Input);
-                    dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
+                    dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(5, "@GradeDescription", "", ParameterDirection.Input);
                     dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                     dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
@@ -2350,8 +2350,8 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                             dbobj.dbManager.AddParameters(1, "@GradeID", "0", ParameterDirection.Input);
                             dbobj.dbManager.AddParameters(2, "@SpecID", Convert.ToInt32(ViewState["SpecID"].ToString()), ParameterDirection.Input);
                             dbobj.dbManager.AddParameters(3, "@TestTypeID", Convert.ToInt32(table.Rows[i]["TestTypeID"]), ParameterDirection.Input);
-                            dbobj.dbManager.AddParameters(4, "@GradeCode", Convert.ToString(ddlGrade.SelectedValue), ParameterDirection.Input);
-                            dbobj.dbManager.AddParameters(5, "@GradeDescription", Convert.ToString(txteditGradeDesc.Text), ParameterDirection.Input);
+                            dbobj.dbManager.AddParameters(4, "@GradeCode", ddlGrade.SelectedValue, ParameterDirection.Input);
+                            dbobj.dbManager.AddParameters(5, "@GradeDescription", txteditGradeDesc.Text, ParameterDirection.Input);
                             dbobj.dbManager.AddParameters(6, "@ResultId", "inoutparam", ParameterDirection.Output, 150);
                             dbobj.dbManager.AddParameters(7, "@OutParaID", "inoutparam", ParameterDirection.Output, 150);
                             dbobj.dbManager.AddParameters(8, "@OutParaTable", "inoutparam", ParameterDirection.Output, 150);
@@ -2508,7 +2508,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         int intTestTypeId = 0;
         CheckBox chk = (CheckBox)sender;
-        intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[((GridViewRow)((CheckBox)sender).Parent.Parent).RowIndex].Value);
+        intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[((GridViewRow)chk.Parent.Parent).RowIndex].Value);
         if (Convert.ToString(this.ViewState["DeleteTestTypeID"]) != "")
             arrlst_DeleteTestTypeID = (ArrayList)this.ViewState["DeleteTestTypeID"];
         if (!chk.Checked && !arrlst_DeleteTestTypeID.Contains(intTestTypeId))
