@@ -14,7 +14,6 @@ using System.Data.SqlClient;
 
 public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 {
-    Table TableId = new Table();
     DataTable dttest = new DataTable();
     DataTable dtedittesttype = new DataTable();
     DataTable dtnewGradetesttype = new DataTable();
@@ -253,7 +252,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
             FillTestType();
             btnAddCategory.Enabled = false;
             btnUpdateGradeCat.Enabled = false;
-            btnAddTestType.Enabled = false;
             gridTesstType.DataBind();
             Session["EditGradeTestType"] = null;
             GridEditSelectedTestType.DataBind();
@@ -273,7 +271,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         grdCat.DataBind();
         BindTestCategory();
         FillTestType();
-        btnAddTestType.Enabled = false;
         gridTesstType.DataBind();
         Session["EditGradeTestType"] = null;
         GridEditSelectedTestType.DataBind();
@@ -815,7 +812,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 {
                     gridnewpara.Visible = true;
                     lblMsg.Visible = false;
-                    gridnewpara.Visible = true;
                     tbnAddPara.Enabled = true;
                     gridnewpara.DataSource = dspara.Tables[0];
                     gridnewpara.DataBind();
@@ -964,7 +960,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
 
         GridView gridView1 = (GridView)sender;
-        int paraid = Convert.ToInt32(gridPara.DataKeys[e.NewEditIndex].Values["ParaID"].ToString());
         gridView1.EditIndex = e.NewEditIndex;
         BindParaData();
 
@@ -999,10 +994,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         int intTestTypeid = 0;
         decimal MinValue = 0;
         decimal MaxValue = 0;
-        int intCount = gridPara.Rows.Count;
-        int intRowIndex = e.RowIndex;
 
-        GridViewRow itemrownew = gridPara.Rows[intRowIndex];
         int intParaID = Convert.ToInt32(gridPara.DataKeys[e.RowIndex].Values["ParaID"].ToString());
         TextBox txtmin = (TextBox)gridPara.Rows[e.RowIndex].Cells[2].FindControl("txtminval");
         TextBox txtmax = (TextBox)gridPara.Rows[e.RowIndex].Cells[3].FindControl("txtmaxval");
@@ -1138,7 +1130,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     /// <param name="e"></param>
     protected void gridPara_RowCancelingEdit(object sender, GridViewCancelEditEventArgs e)
     {
-        GridView gridView1 = (GridView)sender;
         gridPara.EditIndex = -1;
         BindParaData();
 
@@ -1508,10 +1499,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
             if (dttest.Rows.Count > 0)
             {
-                for (int index = 0; index < dttest.Rows.Count; index++)
-                {
-                    selectedRows = dttest.Select("TestCatID <>" + intcategoryId);
-                }
+                selectedRows = dttest.Select("TestCatID <>" + intcategoryId);
             }
         }
         if (selectedRows != null)
@@ -1567,7 +1555,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         int intTestTypeId = 0;
         int intTestcatID = 0;
-        DataTable newTable = new DataTable();
         CheckBox chk = (CheckBox)sender;
         GridViewRow Gridrow = (GridViewRow)chk.Parent.Parent;
         intTestTypeId = Convert.ToInt16(gridTesstType.DataKeys[Gridrow.RowIndex].Values[0]);
@@ -1648,7 +1635,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
                 dview.Sort = "TestCatID";
                 GridEditSelectedTestType.Visible = true;
                 
-                dview.ToTable();
                 GridEditSelectedTestType.DataSource = dview.ToTable();
                 GridEditSelectedTestType.DataBind();
                 GridDecorator.MergeRows(GridEditSelectedTestType);
@@ -1982,10 +1968,7 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
 
             if (dttest.Rows.Count > 0)
             {
-                for (int index = 0; index < dttest.Rows.Count; index++)
-                {
-                    selectedRows = dttest.Select("TestCatID <>" + intcategoryId);
-                }
+                selectedRows = dttest.Select("TestCatID <>" + intcategoryId);
             }
         }
         if (selectedRows != null)
@@ -2147,7 +2130,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     {
         int intTestTypeId = 0;
         int intTestcatID = 0;
-        DataTable newTable = new DataTable();
         CheckBox chk = (CheckBox)sender;
         GridViewRow Gridrow = (GridViewRow)chk.Parent.Parent;
         intTestTypeId = Convert.ToInt16(gridGradeTesstType.DataKeys[Gridrow.RowIndex].Values[0]);
@@ -2404,7 +2386,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     }
     protected void grdCat_RowCreated(object sender, GridViewRowEventArgs e)
     {
-        GridView gridview = (GridView)sender;
         if (e.Row.RowType == DataControlRowType.DataRow)
         {
             CheckBox chk = (CheckBox)e.Row.FindControl("chkdefault");
@@ -2488,7 +2469,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
         btnAddGrade.Enabled = false;
         btnAddTestType.Enabled = false;
         hdnSpecid.Value = "";
-        btnAddTestType.Enabled = false;
         gridTesstType.DataBind();
         Session["EditGradeTestType"] = null;
         GridEditSelectedTestType.DataBind();
@@ -2496,7 +2476,6 @@ public partial class MasterForms_frmRVDetails : System.Web.UI.Page
     }
     protected void gridTesstType_RowCreated(object sender, GridViewRowEventArgs e)
     {
-        GridView gridview = (GridView)sender;
         if (e.Row.RowType == DataControlRowType.DataRow)
         {
             CheckBox chk = (CheckBox)e.Row.FindControl("chksetdefault");
